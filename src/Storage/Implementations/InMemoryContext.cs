@@ -1,0 +1,68 @@
+using System;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Collections.Generic;
+using ActivityTrackingLog.Data;
+
+namespace ActivityTrackingLog.Storage.Implementations
+{
+	class InMemoryContext : BaseContext
+	{
+		List<ActivityItem> ActivityItemsList { get { return InMemoryRepository.ActivityListStorage; } }
+
+		List<UserAgentItem> UserAgentItemsList { get { return InMemoryRepository.UserAgentListStorage; } }
+
+		public InMemoryContext()
+		{
+		}
+
+		public override void ReleaseResources()
+		{
+			base.ReleaseResources();
+		}
+
+		public override IQueryable<T> GetQuery<T>()
+		{
+			if (typeof(T) == typeof(ActivityItem))
+			{
+				// Cast is needed because the compiler can't prove T is ActivityItem inside the
+				// generic method; any other entity type returns null.
+				return ActivityItemsList.Cast<T>().AsQueryable();
+			}
+			else if (typeof(T) == typeof(UserAgentItem))
+			{
+				return UserAgentItemsList.Cast<T>().AsQueryable();
+			}
+			return null;
+		}
+
+		public override void Add(ActivityItem item)
+		{
+			SaveUserAgentItem(item.UserAgentItem);
+			// Sequence is the index before insertion, so it starts at 0 and stays unique only
+			// while nothing is removed; after RemoveAll it can repeat.
+			item.Sequence = ActivityItemsList.Count;
+			ActivityItemsList.Add(item);
+		}
+
+		public override void RemoveAll(Expression<Func<ActivityItem, bool>> predicate)
+		{
+			var func = predicate.Compile();
+			// The expression is compiled because List.RemoveAll takes a delegate, not an
+			// expression tree.
+			ActivityItemsList.RemoveAll(item => func.Invoke(item));
+		}
+
+		public override int Count() { return ActivityItemsList.Count; }
+
+		private void SaveUserAgentItem(UserAgentItem item)
+		{
+			// Only new user agents are stored, so items already present aren't added twice.
+			if (item != null && item.IsNew)
+			{
+				item.Sequence = UserAgentItemsList.Count;
+				UserAgentItemsList.Add(item);
+			}
+		}
+	}
+}

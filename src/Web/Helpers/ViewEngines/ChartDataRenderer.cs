@@ -1,0 +1,24 @@
+using System.Linq;
+using ActivityTrackingLog.Data;
+using ActivityTrackingLog.Web.Utils;
+using System.Linq.Expressions;
+
+namespace ActivityTrackingLog.Web.Helpers.ViewEngines
+{
+	class ChartDataRenderer<T>:BaseRenderer<T> where T : class
+	{
+		public ChartDataRenderer() : base(HtmlHelper.ViewTypeEnum.Data, HtmlHelper.ReportTypeEnum.Chart) 
+		{		
+		}
+
+		public override string RenderContent()
+        {
+			int totalCount = 0;
+			// The chart data uses the same paged flat list as the list view; RenderChart passes
+			// page size 0, so what comes back depends on how the repository treats that.
+			string[][] p_output = _logRepository.GetFlatList<T>(UserId, PageIndex, PageSize, Columns, out totalCount);
+			string json = FlatListToJson(Columns.Select(c => c.Name).ToArray(), p_output);
+            return json;
+        }
+	}
+}

@@ -1,0 +1,16 @@
+using ActivityTrackingLog.Utils.Enums;
+
+namespace ActivityTrackingLog.Web.Utils
+{
+    internal class ColumnData
+    {
+        public ColumnData()
+        {
+            this.SortDirection = SortDirectionEnum.None;
+        }
+
+        public string Name { get; set; }
+        public SortDirectionEnum SortDirection { get; set; }
+        public string CustomTransormation { get; set; }
+    }
+}
