@@ -1,0 +1,6 @@
+namespace ActivityTrackingLog.Configuration.ConfigSections
+{
+	class ClientAccessConfigSection:BaseConfigSection
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace ActivityTrackingLog.Configuration.ConfigSections
+{
+	class UiConfigSection:BaseConfigSection
+	{
+	}
+}

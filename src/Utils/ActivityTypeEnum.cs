@@ -1,0 +1,9 @@
+namespace ActivityTrackingLog.Utils
+{
+    public enum ActivityTypeEnum
+    {
+        System,
+        UserServerSide,
+        UserClientSide
+    }
+}

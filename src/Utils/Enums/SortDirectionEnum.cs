@@ -1,0 +1,9 @@
+namespace ActivityTrackingLog.Utils.Enums
+{
+    public enum SortDirectionEnum
+    {
+        None,
+        Ascending,
+        Descending
+    }
+}
