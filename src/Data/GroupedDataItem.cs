@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Linq.Dynamic.Core;
 using ActivityTrackingLog.Utils;
 using ActivityTrackingLog.Utils.Enums;
 
@@ -58,7 +59,7 @@ namespace ActivityTrackingLog.Data
         /// </summary>
         internal static IEnumerable<GroupedDataItem> GroupToFlatList(GroupResult groupData, int countColumnIdx)
         {
-            if (groupData.SubGroups == null)
+            if (groupData.Subgroups == null)
             {
                 GroupedDataItem[] result = new GroupedDataItem[] { new GroupedDataItem(new List<object>(){groupData.Key}) 
                                                                         { 
@@ -71,7 +72,7 @@ namespace ActivityTrackingLog.Data
 
             List<GroupedDataItem> listData = new List<GroupedDataItem>();
 
-            foreach (GroupResult gr in groupData.SubGroups)
+            foreach (GroupResult gr in groupData.Subgroups)
             {
                 IEnumerable<GroupedDataItem> subGroups = GroupToFlatList(gr, countColumnIdx);
 

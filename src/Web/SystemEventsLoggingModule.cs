@@ -48,7 +48,7 @@ namespace ActivityTrackingLog.Web
 			ActivityTypeEnum t_ActivityType = ActivityTypeEnum.System;
 			// The event name goes in as the activity text and its numeric value as the code, e.g.
 			// BeginRequest gives code 1.
-			Log.LogActivity(t_ActivityType, context.CurrentNotification.ToString(), isPostAction: true, activityCode: ((int)context.CurrentNotification).ToString());
+			Log.LogActivity(t_ActivityType, context.CurrentNotification.ToString(), recordPageUrl: true, isPostAction: true, activityCode: ((int)context.CurrentNotification).ToString());
         }
 	}
 }

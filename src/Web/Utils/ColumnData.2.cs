@@ -8,10 +8,8 @@ namespace ActivityTrackingLog.Web.Utils
     /// Describes one list column. PropertyInfo may be null, and a new column defaults to visible
     /// and unsorted.
     /// </summary>
-    public class ColumnData
+    public partial class ColumnData
     {
-        public SortDirectionEnum SortDirection { get; set; }
-        public string Name { get; set; }
         public bool Visible { get; set; }
         public PropertyInfo PropertyInfo { get; set; }
 

@@ -2,7 +2,7 @@ using ActivityTrackingLog.Utils.Enums;
 
 namespace ActivityTrackingLog.Web.Utils
 {
-    internal class ColumnData
+    public partial class ColumnData
     {
         public ColumnData()
         {

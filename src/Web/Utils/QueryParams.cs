@@ -60,7 +60,7 @@ namespace ActivityTrackingLog.Web.Utils
 			// lists. Name matching here is case-sensitive, while ProcessColumns later matches
 			// properties ignoring case.
 			return columns.Select(c => new ColumnData(c, null, 
-				ascColumns.Contains(c) ? SortDirectionEnum.Asc : (descColumns.Contains(c) ? SortDirectionEnum.Desc : SortDirectionEnum.None), 
+				ascColumns.Contains(c) ? SortDirectionEnum.Ascending : (descColumns.Contains(c) ? SortDirectionEnum.Descending : SortDirectionEnum.None), 
 				true)).ToArray();
 		}
 
