@@ -3,7 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Linq.Expressions;
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 using ActivityTrackingLog.Utils;
 using ActivityTrackingLog.Utils.Enums;
 using ActivityTrackingLog.Configuration;
