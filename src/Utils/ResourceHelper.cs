@@ -1,0 +1,50 @@
+using System.IO;
+
+namespace ActivityTrackingLog.Utils
+{
+    /// <summary>
+    /// Reads the report templates and styles embedded from the Resources folder.
+    /// </summary>
+    internal static class ResourceHelper
+    {
+        public static string GetListLayoutStyles()
+        {
+            return GetResourceText("ListLayout.css");
+        }
+
+        public static string GetListThemeStyles()
+        {
+            return GetResourceText("ListTheme.css");
+        }
+
+        public static string GetListControlHtml()
+        {
+            return GetResourceText("ListControl.html");
+        }
+
+        public static string GetListPageHtml()
+        {
+            return GetResourceText("ListPage.html");
+        }
+
+        public static string GetChartControlHtml()
+        {
+            return GetResourceText("ChartControl.html");
+        }
+
+        public static string GetChartPageHtml()
+        {
+            return GetResourceText("ChartPage.html");
+        }
+
+        private static string GetResourceText(string fileName)
+        {
+            var assembly = typeof(ResourceHelper).Assembly;
+            using (var stream = assembly.GetManifestResourceStream("ActivityTrackingLog.Resources." + fileName))
+            using (var reader = new StreamReader(stream))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+    }
+}
