@@ -39,6 +39,13 @@ namespace ActivityTrackingLog.Storage.Implementations
 		public override void Add(ActivityItem item)
 		{
 			SaveUserAgentItem(item.UserAgentItem);
+			if (item.UserAgentItem != null && !item.UserAgentItem.IsNew)
+			{
+				// Links the entry to the stored agent, as L2SqlContext does, so its UserAgentId is
+				// the mapped one.
+				Guid id = item.UserAgentItem.UserAgentId;
+				item.UserAgentItem = UserAgentItemsList.FirstOrDefault(ua => ua.UserAgentId == id);
+			}
 			// Sequence is the index before insertion, so it starts at 0 and stays unique only
 			// while nothing is removed; after RemoveAll it can repeat.
 			item.Sequence = ActivityItemsList.Count;
