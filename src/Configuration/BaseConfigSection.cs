@@ -29,7 +29,8 @@ namespace ActivityTrackingLog.Configuration
 
         /// <summary>
         /// Absent settings give defaultVal. Present values that fail format conversion also fall
-        /// back to it.
+        /// back to it. A value-type property is never null, so when absent it reads as the
+        /// DefaultValue of its ConfigurationProperty attribute instead.
         /// </summary>
         protected T GetConfigValue<T>(string settingName, T defaultVal = default(T))
         {

@@ -4,7 +4,7 @@ namespace ActivityTrackingLog.Configuration.ConfigSections
 {
 	class ApiConfigSection:BaseConfigSection
 	{
-		[ConfigurationProperty("localOnly", IsRequired = false)]
+		[ConfigurationProperty("localOnly", IsRequired = false, DefaultValue = true)]
 		public bool LocalOnly { get { return GetConfigValue<bool>("localOnly", true); } }
 
 		public override string ToString()
