@@ -92,7 +92,7 @@ namespace ActivityTrackingLog.Storage
         {
             using (var context = this.GetContext())
             {
-                // Negative paging values are clamped to zero; a page size of zero returns no rows.
+                // Negative paging values are clamped to zero; a page size of zero returns all rows.
                 if (pageIndex < 0)
                     pageIndex = 0;
                 if (pageSize < 0)
@@ -186,7 +186,7 @@ namespace ActivityTrackingLog.Storage
 
                 //get only needed page
 
-                var pageQuery = groupedData.Skip(pageIndex * pageSize).Take(pageSize);
+                var pageQuery = pageSize > 0 ? groupedData.Skip(pageIndex * pageSize).Take(pageSize) : groupedData;
 
                 // Null values become empty strings.
                 string[][] resultData = pageQuery.Select((item) => { return item.GetFlatDataArray().Select(d => (d == null) ? string.Empty : d.ToString()).ToArray(); }).ToArray();
@@ -254,7 +254,7 @@ namespace ActivityTrackingLog.Storage
                 workingList = workingList.OrderBy(sortExpression);
             }
 
-            return workingList.Skip(pageIndex * pageSize).Take(pageSize);
+            return pageSize > 0 ? workingList.Skip(pageIndex * pageSize).Take(pageSize) : workingList;
         }
 
         /// <summary>
