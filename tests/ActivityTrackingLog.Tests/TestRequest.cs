@@ -82,7 +82,7 @@ namespace ActivityTrackingLog.Tests
         public override string GetQueryString() { return query; }
         public override string GetRawUrl() { return string.IsNullOrEmpty(query) ? path : path + "?" + query; }
         public override string GetHttpVerbName() { return verb; }
-        public override string GetHttpVersion() { return "HTTP/1.1"; }
+        public override string GetHttpVersion() { return "HTTP/1.0"; }
         public override string GetRemoteAddress() { return remoteAddress; }
         public override int GetRemotePort() { return 50000; }
         public override string GetLocalAddress() { return "127.0.0.1"; }
