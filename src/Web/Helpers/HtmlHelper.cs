@@ -6,6 +6,7 @@ using System.Web;
 using ActivityTrackingLog.Data;
 using ActivityTrackingLog.Utils;
 using ActivityTrackingLog.Utils.Enums;
+using ActivityTrackingLog.Web.Handlers;
 using ActivityTrackingLog.Web.Helpers.ViewEngines;
 using ActivityTrackingLog.Web.Utils;
 #if NET4
@@ -76,6 +77,14 @@ namespace ActivityTrackingLog.Web.Helpers
 
 			string output = viewEngine.RenderContent();
 			return output;
+		}
+
+		/// <summary>
+		/// The key that ClientActivitiesHandler expects from this session's page script.
+		/// </summary>
+		public static string GetSecurityKey()
+		{
+			return new ClientActivitiesHandler().GetSecurityKey();
 		}
 
 		private static IViewEngine GetViewEngine<T>(ViewTypeEnum viewType, ReportTypeEnum reportType) where T : class
