@@ -26,11 +26,13 @@ namespace ActivityTrackingLog.Tests
 
         /// <summary>
         /// Once System.Web's runtime starts, configuration is read as a site's web.config, so the
-        /// library's sections are read from the test's App.config before the first request.
+        /// library's sections are read from the test's App.config before the first request. The
+        /// application's virtual path is the one a host would give, for System.Web's MapPath.
         /// </summary>
         static TestRequest()
         {
             System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Config).TypeHandle);
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
         }
 
         public string ResponseText { get { return Encoding.UTF8.GetString(body.ToArray()); } }
@@ -79,6 +81,7 @@ namespace ActivityTrackingLog.Tests
         public override string GetFilePathTranslated() { return Path.Combine(Path.GetTempPath(), path.TrimStart('/')); }
         public override string GetAppPath() { return "/"; }
         public override string GetAppPathTranslated() { return Path.GetTempPath(); }
+        public override string MapPath(string virtualPath) { return Path.Combine(Path.GetTempPath(), virtualPath.TrimStart('/')); }
         public override string GetQueryString() { return query; }
         public override string GetRawUrl() { return string.IsNullOrEmpty(query) ? path : path + "?" + query; }
         public override string GetHttpVerbName() { return verb; }
