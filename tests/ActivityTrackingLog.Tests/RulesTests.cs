@@ -5,6 +5,7 @@ using System.Linq;
 using System.Linq.Dynamic.Core;
 using ActivityTrackingLog.Configuration.ConfigSections;
 using ActivityTrackingLog.Data;
+using ActivityTrackingLog.Storage;
 using ActivityTrackingLog.Utils;
 using ActivityTrackingLog.Utils.Enums;
 using Xunit;
@@ -65,6 +66,15 @@ namespace ActivityTrackingLog.Tests
             Assert.Null(storage.OldestDate);
             Assert.Equal(5, storage.RecordsLimit);
             Assert.False(((ApiConfigSection)ConfigSectionSwap.Read(typeof(ApiConfigSection), "<api enabled=\"true\" localOnly=\"false\" />")).LocalOnly);
+        }
+
+        [Fact]
+        public void SqlServerStorageType_ResolvesToARepositoryThatFactoryCanCreate()
+        {
+            Type type = Type.GetType("ActivityTrackingLog.Storage.Implementations.L2SqlRepository, ActivityTrackingLog");
+
+            Assert.True(typeof(ILogRepository).IsAssignableFrom(type));
+            Assert.NotNull(type.GetConstructor(Type.EmptyTypes));
         }
     }
 }
