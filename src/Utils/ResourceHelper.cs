@@ -24,7 +24,7 @@ namespace ActivityTrackingLog.Utils
 
         public static string GetListPageHtml()
         {
-            return GetResourceText("ListPage.html");
+            return GetPageHtml(GetListControlHtml());
         }
 
         public static string GetChartControlHtml()
@@ -34,7 +34,15 @@ namespace ActivityTrackingLog.Utils
 
         public static string GetChartPageHtml()
         {
-            return GetResourceText("ChartPage.html");
+            return GetPageHtml(GetChartControlHtml());
+        }
+
+        /// <summary>
+        /// A page is the whole HTML document around its report's control template.
+        /// </summary>
+        private static string GetPageHtml(string controlHtml)
+        {
+            return GetResourceText("Page.html").Replace("{control_html}", controlHtml);
         }
 
         private static string GetResourceText(string fileName)
