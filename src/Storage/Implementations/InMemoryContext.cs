@@ -38,14 +38,7 @@ namespace ActivityTrackingLog.Storage.Implementations
 
 		public override void Add(ActivityItem item)
 		{
-			SaveUserAgentItem(item.UserAgentItem);
-			if (item.UserAgentItem != null && !item.UserAgentItem.IsNew)
-			{
-				// Links the entry to the stored agent, as L2SqlContext does, so its UserAgentId is
-				// the mapped one.
-				Guid id = item.UserAgentItem.UserAgentId;
-				item.UserAgentItem = UserAgentItemsList.FirstOrDefault(ua => ua.UserAgentId == id);
-			}
+			SaveUserAgentItem(item);
 			// Sequence is the index before insertion, so it starts at 0 and stays unique only
 			// while nothing is removed; after RemoveAll it can repeat.
 			item.Sequence = ActivityItemsList.Count;
@@ -62,13 +55,20 @@ namespace ActivityTrackingLog.Storage.Implementations
 
 		public override int Count() { return ActivityItemsList.Count; }
 
-		private void SaveUserAgentItem(UserAgentItem item)
+		private void SaveUserAgentItem(ActivityItem activity)
 		{
+			UserAgentItem item = activity.UserAgentItem;
 			// Only new user agents are stored, so items already present aren't added twice.
 			if (item != null && item.IsNew)
 			{
 				item.Sequence = UserAgentItemsList.Count;
 				UserAgentItemsList.Add(item);
+			}
+			else if (item != null)
+			{
+				// Links the entry to the stored agent, as L2SqlContext does, so its UserAgentId is
+				// the mapped one.
+				activity.UserAgentItem = UserAgentItemsList.FirstOrDefault(ua => ua.UserAgentId == item.UserAgentId);
 			}
 		}
 	}
