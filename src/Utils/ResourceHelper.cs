@@ -19,7 +19,7 @@ namespace ActivityTrackingLog.Utils
 
         public static string GetListControlHtml()
         {
-            return GetResourceText("ListControl.html");
+            return GetControlHtml("ListControl.html");
         }
 
         public static string GetListPageHtml()
@@ -29,12 +29,21 @@ namespace ActivityTrackingLog.Utils
 
         public static string GetChartControlHtml()
         {
-            return GetResourceText("ChartControl.html");
+            return GetControlHtml("ChartControl.html");
         }
 
         public static string GetChartPageHtml()
         {
             return GetPageHtml(GetChartControlHtml());
+        }
+
+        /// <summary>
+        /// A control is the shared head (its wrapper, styles and reload script) followed by the
+        /// report's own body, which closes the wrapper.
+        /// </summary>
+        private static string GetControlHtml(string bodyFileName)
+        {
+            return GetResourceText("ControlHead.html") + GetResourceText(bodyFileName);
         }
 
         /// <summary>
