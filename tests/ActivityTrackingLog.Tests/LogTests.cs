@@ -1,6 +1,9 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Web;
+using ActivityTrackingLog.Data.DTOs;
 using ActivityTrackingLog.Storage.Implementations;
 using ActivityTrackingLog.Utils;
 using Xunit;
@@ -25,6 +28,12 @@ namespace ActivityTrackingLog.Tests
             Assert.Equal("Orders", stored.Category);
             Assert.Equal("Checkout", stored.Activity);
             Assert.Equal("UserServerSide", stored.ActivityType);
+
+            var serializer = new DataContractSerializer(typeof(ActivityItemDTO));
+            var stream = new MemoryStream();
+            serializer.WriteObject(stream, dto);
+            stream.Position = 0;
+            Assert.Equal(dto.TimeUtcStr, ((ActivityItemDTO)serializer.ReadObject(stream)).TimeUtcStr);
         }
 
         [Fact]

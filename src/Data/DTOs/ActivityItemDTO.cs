@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Runtime.Serialization;
 
 namespace ActivityTrackingLog.Data.DTOs
@@ -49,10 +50,11 @@ namespace ActivityTrackingLog.Data.DTOs
 		public DateTime TimeUtc { get; set; }
 		
 		/// <summary>
-		/// Read-only and derived from TimeUtc, so the serializer writes it but has nothing to set
-		/// on read; the fixed format keeps it culture-independent, e.g. 03/07/2024 14:05:09.123.
+		/// Derived from TimeUtc, so the serializer writes it and the empty setter ignores it on
+		/// read; the fixed format and the invariant culture keep it culture-independent, e.g.
+		/// 03/07/2024 14:05:09.123.
 		/// </summary>
 		[DataMember]
-		public string TimeUtcStr { get { return TimeUtc.ToString("MM/dd/yyyy HH:mm:ss.fff"); } }
+		public string TimeUtcStr { get { return TimeUtc.ToString("MM/dd/yyyy HH:mm:ss.fff", CultureInfo.InvariantCulture); } private set { } }
 	}
 }
