@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
+using System.Threading.Tasks;
 using System.Web;
 using ActivityTrackingLog.Data.DTOs;
 using ActivityTrackingLog.Storage.Implementations;
@@ -34,6 +35,18 @@ namespace ActivityTrackingLog.Tests
             serializer.WriteObject(stream, dto);
             stream.Position = 0;
             Assert.Equal(dto.TimeUtcStr, ((ActivityItemDTO)serializer.ReadObject(stream)).TimeUtcStr);
+        }
+
+        [Fact]
+        public void LogActivity_FromConcurrentRequests_StoresEveryEntryWithItsOwnSequence()
+        {
+            string category = "Parallel " + Guid.NewGuid();
+
+            Parallel.For(0, 2000, i => Log.LogActivity(category, "Step"));
+
+            var stored = InMemoryRepository.ActivityListStorage.Where(a => a.Category == category).ToList();
+            Assert.Equal(2000, stored.Count);
+            Assert.Equal(2000, stored.Select(a => a.Sequence).Distinct().Count());
         }
 
         [Fact]

@@ -12,6 +12,11 @@ namespace ActivityTrackingLog.Storage.Implementations
 
 		List<UserAgentItem> UserAgentItemsList { get { return InMemoryRepository.UserAgentListStorage; } }
 
+		/// <summary>
+		/// Guards both shared lists, since contexts of concurrent requests write them at once.
+		/// </summary>
+		static readonly object _syncObj = new object();
+
 		public InMemoryContext()
 		{
 		}
@@ -23,26 +28,30 @@ namespace ActivityTrackingLog.Storage.Implementations
 
 		public override IQueryable<T> GetQuery<T>()
 		{
+			// Queries read a copy, so saves of other requests can't change a list while it is read.
 			if (typeof(T) == typeof(ActivityItem))
 			{
 				// Cast is needed because the compiler can't prove T is ActivityItem inside the
 				// generic method; any other entity type returns null.
-				return ActivityItemsList.Cast<T>().AsQueryable();
+				lock (_syncObj) return ActivityItemsList.ToList().Cast<T>().AsQueryable();
 			}
 			else if (typeof(T) == typeof(UserAgentItem))
 			{
-				return UserAgentItemsList.Cast<T>().AsQueryable();
+				lock (_syncObj) return UserAgentItemsList.ToList().Cast<T>().AsQueryable();
 			}
 			return null;
 		}
 
 		public override void Add(ActivityItem item)
 		{
-			SaveUserAgentItem(item);
-			// Sequence is the index before insertion, so it starts at 0 and stays unique only
-			// while nothing is removed; after RemoveAll it can repeat.
-			item.Sequence = ActivityItemsList.Count;
-			ActivityItemsList.Add(item);
+			lock (_syncObj)
+			{
+				SaveUserAgentItem(item);
+				// Sequence is the index before insertion, so it starts at 0 and stays unique only
+				// while nothing is removed; after RemoveAll it can repeat.
+				item.Sequence = ActivityItemsList.Count;
+				ActivityItemsList.Add(item);
+			}
 		}
 
 		public override void RemoveAll(Expression<Func<ActivityItem, bool>> predicate)
@@ -50,10 +59,11 @@ namespace ActivityTrackingLog.Storage.Implementations
 			var func = predicate.Compile();
 			// The expression is compiled because List.RemoveAll takes a delegate, not an
 			// expression tree.
-			ActivityItemsList.RemoveAll(item => func.Invoke(item));
+			lock (_syncObj)
+				ActivityItemsList.RemoveAll(item => func.Invoke(item));
 		}
 
-		public override int Count() { return ActivityItemsList.Count; }
+		public override int Count() { lock (_syncObj) return ActivityItemsList.Count; }
 
 		private void SaveUserAgentItem(ActivityItem activity)
 		{
