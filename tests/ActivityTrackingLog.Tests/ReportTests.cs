@@ -103,6 +103,9 @@ namespace ActivityTrackingLog.Tests
 
             Assert.Equal("[{\"Category\":\"Reports\",\"Activity\":\"Open\"}]", body);
             Assert.Equal("application/json", request.Context.Response.ContentType);
+
+            string quoted = LogAs("Say \"hi\" \\ back");
+            Assert.Equal("[{\"Activity\":\"Say \\\"hi\\\" \\\\ back\"}]", Api("view=Data&cols=Activity&user=" + quoted));
         }
 
         [Fact]

@@ -144,7 +144,7 @@ namespace ActivityTrackingLog.Web.Helpers.ViewEngines
                     {
                         result.Append(",");
                     }
-                    result.Append(string.Format("\"{0}\":\"{1}\"", attr, val));
+                    result.Append(string.Format("\"{0}\":\"{1}\"", System.Web.HttpUtility.JavaScriptStringEncode(attr), System.Web.HttpUtility.JavaScriptStringEncode(val)));
                 }
                 result.Append("}");
             }
@@ -286,7 +286,7 @@ namespace ActivityTrackingLog.Web.Helpers.ViewEngines
             }
 
             var prevPageIdx = currentPageNr <= 1 ? 1 : currentPageNr - 1;
-            var nextPageIdx = currentPageNr >= totalPages ? totalPages : currentPageNr + 1;
+            var nextPageIdx = currentPageNr >= totalPages ? System.Math.Max(totalPages, 1) : currentPageNr + 1;
 
             return this.FormatLink(prevPageIdx, "&lt;") +
                    pageLinksList +
