@@ -142,10 +142,10 @@ namespace ActivityTrackingLog.Data
             int result = 0;
             int sortDir = (dir == SortDirectionEnum.Ascending ? 1 : -1);
 
-            // A null compared with a non-null gives 1 before the direction is applied.
+            // A null sorts after a non-null before the direction is applied.
             if (val1 == null || val2 == null)
             {
-                result = (val1 == val2 ? 0 : 1);
+                result = (val1 == val2 ? 0 : (val1 == null ? 1 : -1));
             }
             else if (val1 is System.IComparable)
             {

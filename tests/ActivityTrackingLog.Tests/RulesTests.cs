@@ -36,7 +36,10 @@ namespace ActivityTrackingLog.Tests
 
             rows.Sort(GroupedDataItem.GetComparison(new Dictionary<int, SortDirectionEnum> { { 1, SortDirectionEnum.Descending }, { 0, SortDirectionEnum.Ascending } }));
 
-            Assert.Equal(new object[] { "c", "a", "b" }, rows.Take(3).Select(r => r.GetFlatDataArray()[0]));
+            Assert.Equal(new object[] { "c", "a", "b", null }, rows.Select(r => r.GetFlatDataArray()[0]));
+            var keys = new List<GroupedDataItem> { row("a", 1), row(null, 1) };
+            keys.Sort(GroupedDataItem.GetComparison(new Dictionary<int, SortDirectionEnum> { { 0, SortDirectionEnum.Ascending } }));
+            Assert.Equal(new object[] { "a", null }, keys.Select(r => r.GetFlatDataArray()[0]));
             Assert.True(row("a", 1).CompareTo(row("b", 1)) < 0);
             Assert.Equal(0, row("a", 1).CompareTo("a"));
         }
