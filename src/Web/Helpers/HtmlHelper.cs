@@ -64,6 +64,10 @@ namespace ActivityTrackingLog.Web.Helpers
 			string userId = null) where T : class
 		{
 			IViewEngine viewEngine = GetViewEngine<T>(viewType, reportType);
+			if (viewEngine == null)
+			{
+				return string.Empty;
+			}
 
 			viewEngine.ReportBaseUrl = HttpContext.Current != null ? HttpContext.Current.Request.Path : string.Empty;
 			viewEngine.EmbedThemeStyles = embedThemeStyles;

@@ -81,7 +81,7 @@ namespace ActivityTrackingLog.Web.Utils
 			if (!typeof(T).IsEnum) { throw new ArgumentException("T must be an enumerated type"); }
 			
 			T outVal;
-			if (Enum.TryParse<T>(_context.Request[paramName], true, out outVal))
+			if (Enum.TryParse<T>(_context.Request[paramName], true, out outVal) && Enum.IsDefined(typeof(T), outVal))
 			{
 				return outVal;
 			}
