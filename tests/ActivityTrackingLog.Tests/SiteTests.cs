@@ -46,9 +46,9 @@ namespace ActivityTrackingLog.Tests
         {
             int before = InMemoryRepository.ActivityListStorage.Count;
 
-            Assert.Equal("{ 'result': false }", PostClientActivity("POST", key => "security_key=wrong&activity=Click"));
-            Assert.Equal("{ 'result': false }", PostClientActivity("GET", key => "security_key=" + key + "&activity=Click"));
-            Assert.Equal("{ 'result': false }", PostClientActivity("POST", key => "security_key=" + key + "&activity=%20"));
+            Assert.Equal("{ \"result\": false }", PostClientActivity("POST", key => "security_key=wrong&activity=Click"));
+            Assert.Equal("{ \"result\": false }", PostClientActivity("GET", key => "security_key=" + key + "&activity=Click"));
+            Assert.Equal("{ \"result\": false }", PostClientActivity("POST", key => "security_key=" + key + "&activity=%20"));
             Assert.Equal(before, InMemoryRepository.ActivityListStorage.Count);
         }
 

@@ -44,7 +44,7 @@ namespace ActivityTrackingLog.Web.Handlers
                 context.Response.Write(serializer.Serialize(result));
             }
             else
-                context.Response.Write("{ 'result': false }");
+                context.Response.Write("{ \"result\": false }");
             // Ending the response here stops anything else from being written to the body.
             context.Response.End();
         }
