@@ -159,9 +159,8 @@ namespace ActivityTrackingLog.Storage
                 if (fields.Length > 0)
                 {
                     IEnumerable<GroupResult> groupResult = workingList.GroupByMany(fields);
-                    List<GroupResult> listTest = groupResult.ToList();
 
-                    foreach (GroupResult gr in listTest)
+                    foreach (GroupResult gr in groupResult)
                     {
                         groupedData.AddRange(GroupedDataItem.GroupToFlatList(gr, countColumnIdx));
                     }
@@ -210,8 +209,8 @@ namespace ActivityTrackingLog.Storage
 
                     using (var context = this.GetContext())
                     {
-                        var dictionary = context.GetQuery<UserAgentItem>().ToList();
-                        dictionary.ForEach(item =>
+                        var userAgents = context.GetQuery<UserAgentItem>().ToList();
+                        userAgents.ForEach(item =>
                         {
                             if (!_userAgentMapping.ContainsKey(item.FullHash))
                                 _userAgentMapping.Add(item.FullHash, item.UserAgentId);

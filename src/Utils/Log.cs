@@ -30,7 +30,7 @@ namespace ActivityTrackingLog.Utils
             // Converting to the enum's own type code yields its numeric value, so activityCode
             // holds a number such as "3" rather than the member name.
             object activityCode = Convert.ChangeType(activity, activity.GetTypeCode());
-            return LogActivity((string)category.ToString(), (string)activity.ToString(), isPostAction, activityCode.ToString());
+            return LogActivity(category.ToString(), activity.ToString(), isPostAction, activityCode.ToString());
         }
 
         public static ActivityItemDTO LogActivity(string category, string activity, bool isPostAction = false, string activityCode = null)

@@ -45,10 +45,9 @@ namespace ActivityTrackingLog.Web
 
             // Requests for .axd handlers are skipped so resource requests don't flood the log.
             if (context.Request.RawUrl.ToLower().Contains(".axd")){return;}
-			ActivityTypeEnum t_ActivityType = ActivityTypeEnum.System;
 			// The event name goes in as the activity text and its numeric value as the code, e.g.
 			// BeginRequest gives code 1.
-			Log.LogActivity(t_ActivityType, context.CurrentNotification.ToString(), recordPageUrl: true, isPostAction: true, activityCode: ((int)context.CurrentNotification).ToString());
+			Log.LogActivity(ActivityTypeEnum.System, context.CurrentNotification.ToString(), recordPageUrl: true, isPostAction: true, activityCode: ((int)context.CurrentNotification).ToString());
         }
 	}
 }

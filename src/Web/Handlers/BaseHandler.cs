@@ -42,9 +42,7 @@ namespace ActivityTrackingLog.Web.Handlers
         /// </summary>
         public bool ValidateSecurityKey(string key)
         {
-            bool result = key == GetSecurityKey();
-
-            return result;
+            return key == GetSecurityKey();
         }
     }
 }

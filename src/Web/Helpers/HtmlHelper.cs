@@ -79,8 +79,7 @@ namespace ActivityTrackingLog.Web.Helpers
 			ColumnData[] columns = ProcessColumns<T>(queryListColumns);
 			viewEngine.Columns = columns;
 
-			string output = viewEngine.RenderContent();
-			return output;
+			return viewEngine.RenderContent();
 		}
 
 		/// <summary>

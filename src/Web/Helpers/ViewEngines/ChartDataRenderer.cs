@@ -16,9 +16,8 @@ namespace ActivityTrackingLog.Web.Helpers.ViewEngines
 			int totalCount = 0;
 			// The chart data uses the same paged flat list as the list view; RenderChart passes
 			// page size 0, which the repository reads as all rows.
-			string[][] p_output = _logRepository.GetFlatList<T>(UserId, PageIndex, PageSize, Columns, out totalCount);
-			string json = FlatListToJson(Columns.Select(c => c.Name).ToArray(), p_output);
-            return json;
+			string[][] rows = _logRepository.GetFlatList<T>(UserId, PageIndex, PageSize, Columns, out totalCount);
+			return FlatListToJson(Columns.Select(c => c.Name).ToArray(), rows);
         }
 	}
 }

@@ -16,11 +16,10 @@ namespace ActivityTrackingLog.Web.Helpers.ViewEngines
 			int totalCount = 0;
 			// totalCount is required by the signature but not sent; the JSON carries only the
 			// rows.
-			string[][] p_output = _logRepository.GetFlatList<T>(UserId, PageIndex, PageSize, Columns, out totalCount);
+			string[][] rows = _logRepository.GetFlatList<T>(UserId, PageIndex, PageSize, Columns, out totalCount);
 			// Column names are taken in the same order as Columns so each header matches the cell
 			// position in the flat rows.
-			string json = FlatListToJson(Columns.Select(c => c.Name).ToArray(), p_output);
-			return json;
+			return FlatListToJson(Columns.Select(c => c.Name).ToArray(), rows);
         }
 	}
 }
